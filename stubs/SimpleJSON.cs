@@ -1,0 +1,2 @@
+// Stand-in for the SimpleJSON library: only a using directive names it.
+namespace SimpleJSON { }
