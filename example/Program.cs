@@ -73,7 +73,11 @@ public static class Program
                 return true;
             case "show":
                 if (words.Length > 1) Show(Named(words[1]).transform, 0);
-                else foreach (var root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)) Show(root, 0);
+                else
+                {
+                    Console.WriteLine($"Time {Time.time:0.00} s, time scale {Time.timeScale:0.00}");
+                    foreach (var root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)) Show(root, 0);
+                }
                 return true;
             default:
                 Console.WriteLine("Unknown command: " + string.Join(' ', words));
@@ -85,8 +89,12 @@ public static class Program
         Named(name).GetComponent<Collider2D>() ?? throw new ArgumentException($"{name} has no collider");
 
     /// <summary>UI objects are laid out in pixels; world objects are seen through the main camera.</summary>
-    static Vector2 Pixel(Transform t) =>
-        t is RectTransform ? (Vector2)t.position : (Vector2)Camera.main.WorldToScreenPoint(t.position);
+    static Vector2 Pixel(Transform t)
+    {
+        var root = t;
+        while (root.parent != null) root = root.parent;
+        return root.GetComponent<Canvas>() != null ? (Vector2)t.position : (Vector2)Camera.main.WorldToScreenPoint(t.position);
+    }
 
     static void Show(Transform t, int depth)
     {
@@ -94,8 +102,12 @@ public static class Program
         var pixel = Pixel(t);
         var text = t.GetComponent<Text>();
         var image = t.GetComponent<Image>();
+        var particles = t.GetComponent<ParticleSystem>();
+        var sprite = t.GetComponent<SpriteRenderer>();
         Console.WriteLine($"{new string(' ', 2 * depth)}{t.name} ({pixel.x:0}, {pixel.y:0})" +
-            (text != null ? $" \"{text.text}\"" : "") + (image?.sprite != null ? $" [{image.sprite.name}]" : ""));
+            (text != null ? $" \"{text.text}\"" : "") + (image?.sprite != null ? $" [{image.sprite.name}]" : "") +
+            (particles != null && particles.particleCount > 0 ? $" {particles.particleCount} particles" : "") +
+            (sprite != null && t.localScale != Vector3.one ? $" scale {t.localScale}" : ""));
         for (int i = 0; i < t.childCount; i++) Show(t.GetChild(i), depth + 1);
     }
 }

@@ -167,7 +167,7 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1) => PlayerLoop.Print("Sound " + clip?.name);
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1) => PlayerLoop.Print("Sound " + clip?.name + (AudioListener.volume == 0 ? " (muted)" : ""));
     }
 
     public class AudioLowPassFilter : Behaviour

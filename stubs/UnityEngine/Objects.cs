@@ -85,7 +85,7 @@ namespace UnityEngine
         {
             for (var type = from.GetType(); type != typeof(Component); type = type.BaseType)
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!field.IsNotSerialized) field.SetValue(to, Remap(field.GetValue(from), map));
+                    if ((field.Attributes & FieldAttributes.NotSerialized) == 0) field.SetValue(to, Remap(field.GetValue(from), map));
         }
 
         static object Remap(object value, Dictionary<Object, Object> map)
