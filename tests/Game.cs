@@ -1,6 +1,9 @@
-// Test helpers: each test starts the game as the example does, on a fresh engine and fresh prefs.
+// Test helpers: each test starts the game as the example does, on a fresh engine and fresh prefs,
+// and fails if a script threw.
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -24,23 +27,56 @@ public abstract class Game : IDisposable
     }
 
     /// <summary>Loads the scene and runs its first frame, as the example starts.</summary>
-    protected void Start()
+    protected static void Start()
     {
         PlayerLoop.LoadScene(Scene.Build);
         PlayerLoop.Step();
     }
 
-    protected static GameObject Find(string name) => Scene.Find(name);
-    protected static T Get<T>(string name) => Scene.Find(name).GetComponent<T>();
-    protected static void Command(string line) => Program.Run(line.Split(' '));
-
+    /// <summary>One typed command of the example, then its frame.</summary>
     protected static void Do(string line)
     {
-        Command(line);
+        Assert.True(Program.Run(line.Split(' ')), line);
         PlayerLoop.Step();
     }
 
-    protected static bool Printed(string text) => PlayerLoop.Log.Exists(l => l.Contains(text));
+    protected static GameObject Find(string name) => Scene.Find(name);
+    protected static T Get<T>(string name) => Scene.Find(name).GetComponent<T>();
+    protected static HexagonController Ball => Get<HexagonController>("Ball");
+    protected static void Wait(float seconds) => PlayerLoop.Run(seconds);
+    protected static int Count(string line) => PlayerLoop.Log.Count(l => l == line);
+    protected static bool Printed(string text) => PlayerLoop.Log.Any(l => l.Contains(text));
 
-    public void Dispose() => Assert.Empty(PlayerLoop.Exceptions);
+    protected static void Tap(GameObject target)
+    {
+        Input.Tap(Camera.main.WorldToScreenPoint(target.transform.position));
+        PlayerLoop.Step();
+    }
+
+    protected static void Touch(GameObject a, GameObject b, float speed = 0)
+    {
+        PlayerLoop.Contact(a.GetComponent<Collider2D>(), b.GetComponent<Collider2D>(), new Vector2(0, -speed));
+        PlayerLoop.Step();
+    }
+
+    /// <summary>A copy of the scene's portal prefab below the ball, as the tower places them.</summary>
+    protected static GameObject NewPortal() =>
+        UnityEngine.Object.Instantiate(Field<GameObject>(Ball, "portalPrefab"), new Vector3(2, -3), Quaternion.identity, Find("TowerParts").transform);
+
+    protected static T Field<T>(object target, string name) => (T)Member(target, name, (f, o) => f.GetValue(o));
+
+    protected static object Call(object target, string method, params object[] args) =>
+        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+
+    static object Member(object target, string name, Func<FieldInfo, object, object> use)
+    {
+        for (var type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+            if (field != null) return use(field, target);
+        }
+        throw new ArgumentException(name);
+    }
+
+    public virtual void Dispose() => Assert.Empty(PlayerLoop.Exceptions);
 }
