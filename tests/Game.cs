@@ -33,6 +33,15 @@ public abstract class Game : IDisposable
         PlayerLoop.Step();
     }
 
+    /// <summary>Quits and starts again on the saved prefs, as a second start of the example does.</summary>
+    protected static void StartAgain()
+    {
+        PlayerLoop.Clear();
+        NotificationManager.ClearEvents();
+        PopUpManager.isPopupShown = false;
+        Start();
+    }
+
     /// <summary>One typed command of the example, then its frame.</summary>
     protected static void Do(string line)
     {
@@ -46,6 +55,9 @@ public abstract class Game : IDisposable
     protected static void Wait(float seconds) => PlayerLoop.Run(seconds);
     protected static int Count(string line) => PlayerLoop.Log.Count(l => l == line);
     protected static bool Printed(string text) => PlayerLoop.Log.Any(l => l.Contains(text));
+
+    /// <summary>The first block of the tower that is still standing.</summary>
+    protected static GameObject FirstBlock() => UnityEngine.Object.FindObjectsOfType<BlockData>()[0].gameObject;
 
     protected static void Tap(GameObject target)
     {

@@ -91,13 +91,12 @@ public class GameplayRuleTests : Game
         PlayerPrefs.SetInt("TryCount", 1);
         Start();
         Do("click Play");
-        Transform parts = Find("TowerParts").transform;
         Touch(Find("Ball"), NewPortal());
         Wait(0.5f);
-        Tap(parts.GetChild(0).GetChild(0).gameObject);
+        Tap(FirstBlock());
         Assert.Equal(3 + 2, Ball.Score);
         Wait(2);
-        Tap(parts.GetChild(0).GetChild(0).gameObject);
+        Tap(FirstBlock());
         Assert.Equal(6, Ball.Score);
 
         for (int i = 0; i < 4; i++) { Touch(Find("Ball"), NewPortal()); Wait(2); }
@@ -106,7 +105,7 @@ public class GameplayRuleTests : Game
         Touch(Find("Ball"), NewPortal());
         Assert.Equal(23, Ball.Score);
         Wait(2);
-        Tap(parts.GetChild(1).GetChild(0).gameObject);
+        Tap(FirstBlock());
         Assert.Equal(25, Ball.Score);
     }
 
@@ -117,7 +116,7 @@ public class GameplayRuleTests : Game
         Start();
         Do("click Play");
         for (int i = 0; i < 5; i++) { Touch(Find("Ball"), NewPortal()); Wait(2); }
-        Tap(Find("TowerParts").transform.GetChild(0).GetChild(0).gameObject);
+        Tap(FirstBlock());
         Touch(Find("Ball"), Find("Dead"));
         Assert.Equal(1, PlayerPrefs.GetInt("NumberOfPerfectsInOneSession"));
         Assert.Equal(17, PlayerPrefs.GetInt("Score"));

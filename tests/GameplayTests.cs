@@ -17,8 +17,6 @@ public class GameplayTests : Game
         Wait(1);
     }
 
-    static GameObject FirstBlock() => Parts.GetChild(0).GetChild(0).gameObject;
-
     [Fact]
     public void J2_PlayFadesTheMenuAndBuildsTheTowerAsTheCameraGoesDown()
     {
