@@ -16,10 +16,7 @@ namespace Tapdaq
             type == TDNativeAdType.NATIVE_AD_TYPE_LARGE ? new Vector2(600, 500) : new Vector2(300, 100);
     }
 
-    public class TDAdError
-    {
-        public string message;
-    }
+    public class TDAdError { }
 
     public class TDAdEvent
     {
@@ -39,14 +36,9 @@ namespace Tapdaq
     public class TDNativeAd
     {
         public readonly TDNativeAdType type;
-        public readonly string tag;
         public Texture2D texture;
 
-        public TDNativeAd(TDNativeAdType type, string tag)
-        {
-            this.type = type;
-            this.tag = tag;
-        }
+        public TDNativeAd(TDNativeAdType type) { this.type = type; }
 
         public void LoadTexture(Action<TDNativeAd> callback)
         {
@@ -73,12 +65,10 @@ namespace Tapdaq
         public static void LoadNativeAdvertForTag(string tag, TDNativeAdType type) =>
             Later(() => TDCallbacks.Available(new TDAdEvent("NATIVE_AD", tag, type)));
 
-        public static TDNativeAd GetNativeAd(TDNativeAdType type, string tag) => new TDNativeAd(type, tag);
-        public static void SendNativeImpression(TDNativeAd ad) => Print("Tapdaq impression " + ad.type);
-        public static void SendNativeClick(TDNativeAd ad) => Print("Tapdaq click " + ad?.type);
+        public static TDNativeAd GetNativeAd(TDNativeAdType type, string tag) => new TDNativeAd(type);
+        public static void SendNativeImpression(TDNativeAd ad) => Debug.Log("Tapdaq impression " + ad.type);
+        public static void SendNativeClick(TDNativeAd ad) => Debug.Log("Tapdaq click " + ad?.type);
         public static void OnApplicationPause(bool paused) { }
-
-        static void Print(string line) => Debug.Log(line);
 
         static void Later(Action action)
         {

@@ -75,20 +75,18 @@ public abstract class Game : IDisposable
     protected static GameObject NewPortal() =>
         UnityEngine.Object.Instantiate(Field<GameObject>(Ball, "portalPrefab"), new Vector3(2, -3), Quaternion.identity, Find("TowerParts").transform);
 
-    protected static T Field<T>(object target, string name) => (T)Member(target, name, (f, o) => f.GetValue(o));
-
-    protected static object Call(object target, string method, params object[] args) =>
-        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
-
-    static object Member(object target, string name, Func<FieldInfo, object, object> use)
+    protected static T Field<T>(object target, string name)
     {
         for (var type = target.GetType(); type != null; type = type.BaseType)
         {
             var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (field != null) return use(field, target);
+            if (field != null) return (T)field.GetValue(target);
         }
         throw new ArgumentException(name);
     }
 
-    public virtual void Dispose() => Assert.Empty(PlayerLoop.Exceptions);
+    protected static object Call(object target, string method, params object[] args) =>
+        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+
+    public void Dispose() => Assert.Empty(PlayerLoop.Exceptions);
 }

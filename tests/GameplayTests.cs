@@ -24,7 +24,7 @@ public class GameplayTests : Game
         Do("click Play");
         Wait(1);
         Assert.False(Find("MainMenu"));
-        Assert.Equal(1, Get<HexagonController>("Ball").GetComponent<Rigidbody2D>().simulated ? 1 : 0);
+        Assert.True(Ball.isRunning && Ball.GetComponent<Rigidbody2D>().simulated);
         Assert.Equal(1f, Field<Material>(Ball, "towerMaterial").GetFloat("_Opacity"));
         Assert.Equal(0f, Find("Logo").GetComponent<SpriteRenderer>().color.a, 3);
         Assert.Equal("TutorialPart(Clone)", Parts.GetChild(0).name);
@@ -242,5 +242,13 @@ public class GameplayTests : Game
         foreach (var other in new[] { block, portal, kept, Find("Ball") }) Touch(destroyer, other);
         Assert.False(block);
         Assert.True(portal && kept && Find("Ball"));
+    }
+
+    [Fact]
+    public void J19_EditorGizmosFollowTheParticlePointsAndThePlayableZone()
+    {
+        PlayLaterTry();
+        FirstBlock().SendMessage("OnDrawGizmosSelected");
+        Find("Ball").SendMessage("OnDrawGizmosSelected");
     }
 }

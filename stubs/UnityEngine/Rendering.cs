@@ -27,9 +27,7 @@ namespace UnityEngine
         public Color GetColor(string property) => Get<Color>(property);
         public Color GetColor(int id) => GetColor(Shader.NameOf(id));
         public void SetVector(int id, Vector3 value) => properties[Shader.NameOf(id)] = value;
-        public Vector3 GetVector(string property) => Get<Vector3>(property);
         public void SetTexture(string property, Texture value) => properties[property] = value;
-        public Texture GetTexture(string property) => Get<Texture>(property);
     }
 
     public static class Shader
@@ -45,7 +43,6 @@ namespace UnityEngine
 
         internal static string NameOf(int id) => ids[id];
         public static void SetGlobalFloat(string name, float value) => globals[name] = value;
-        public static float GetGlobalFloat(string name) => globals.TryGetValue(name, out var v) ? v : 0;
     }
 
     public class Texture : Object
@@ -65,9 +62,7 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, name = texture.name };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = texture.name };
     }
 
     public class Renderer : Component
