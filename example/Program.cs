@@ -27,7 +27,7 @@ public static class Program
             }
             catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
             {
-                Console.WriteLine("Usage: " + e.Message);
+                Console.WriteLine(e is IndexOutOfRangeException ? "Missing argument: " + line : e.Message);
             }
         }
         if (!PlayerLoop.QuitRequested) Application.Quit();
