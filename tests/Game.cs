@@ -33,6 +33,15 @@ public abstract class Game : IDisposable
         PlayerLoop.Step();
     }
 
+    /// <summary>Starts on a later try (no tutorial) and plays.</summary>
+    protected static void PlayLaterTry()
+    {
+        PlayerPrefs.SetInt("TryCount", 1);
+        Start();
+        Do("click Play");
+        Wait(1);
+    }
+
     /// <summary>Quits and starts again on the saved prefs, as a second start of the example does.</summary>
     protected static void StartAgain()
     {

@@ -88,9 +88,7 @@ public class GameplayRuleTests : Game
     [Fact]
     public void BlocksScoreDoubleInSlowMotionAndPerfectAndPortalsFiveInPerfect()
     {
-        PlayerPrefs.SetInt("TryCount", 1);
-        Start();
-        Do("click Play");
+        PlayLaterTry();
         Touch(Find("Ball"), NewPortal());
         Wait(0.5f);
         Tap(FirstBlock());
@@ -112,9 +110,7 @@ public class GameplayRuleTests : Game
     [Fact]
     public void GameOverResetsTheSessionCountersAndKeepsTheBestPerfects()
     {
-        PlayerPrefs.SetInt("TryCount", 1);
-        Start();
-        Do("click Play");
+        PlayLaterTry();
         for (int i = 0; i < 5; i++) { Touch(Find("Ball"), NewPortal()); Wait(2); }
         Tap(FirstBlock());
         Touch(Find("Ball"), Find("Dead"));

@@ -9,14 +9,6 @@ public class GameplayTests : Game
 {
     static Transform Parts => Find("TowerParts").transform;
 
-    static void PlayLaterTry()
-    {
-        PlayerPrefs.SetInt("TryCount", 1);
-        Start();
-        Do("click Play");
-        Wait(1);
-    }
-
     [Fact]
     public void J2_PlayFadesTheMenuAndBuildsTheTowerAsTheCameraGoesDown()
     {
