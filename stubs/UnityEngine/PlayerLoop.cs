@@ -223,7 +223,7 @@ namespace UnityEngine
                 return;
             }
             if (!(o is GameObject g)) { o.destroyed = true; return; }
-            if (g.activeInHierarchy) ActivationChanged(Deactivate(g), true);
+            if (g.activeInHierarchy) g.SetActive(false);
             foreach (var each in g.Tree().ToList())
             {
                 each.destroyed = true;
@@ -231,12 +231,6 @@ namespace UnityEngine
             }
             g.transform.parentTransform?.children.Remove(g.transform);
             g.transform.parentTransform = null;
-        }
-
-        static GameObject Deactivate(GameObject g)
-        {
-            g.active = false;
-            return g;
         }
     }
 }
