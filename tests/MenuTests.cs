@@ -1,6 +1,7 @@
 // The menu, skin, ad and service jobs (J1, J9-J16, J18), each through the scene as the example
 // joins it.
 using System;
+using System.Linq;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,7 +10,6 @@ using Xunit;
 public class MenuTests : Game
 {
     static SkinManager Skins => Get<SkinManager>("SkinManager");
-    static AdsManager Ads => Get<AdsManager>("AdsManager");
 
     static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 0.01f, $"{expected} != {actual}");
 
@@ -206,7 +206,7 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void J15_CrossPromoSlidesInAndNoAdsPurchaseRemovesAds()
+    public void J15_CrossPromoSlidesInAndOnlyAPaidNoAdsPurchaseRemovesAds()
     {
         Start();
         float fullWidth = Find("RightBar").transform.localPosition.x;
@@ -223,15 +223,23 @@ public class MenuTests : Game
 
         Do("click NoAds");
         Wait(1);
-        Assert.True(Find("NoAdsPopup"));
+        Do("click Buy");
+        Assert.Equal(new[] { "Activity indicator started", "Store: purchase not paid", "Activity indicator stopped" },
+            PlayerLoop.Log.SkipWhile(l => l != "Activity indicator started").Take(3));
+        Assert.False(Printed("AdMob banner hidden"));
+        Assert.True(Find("NoAds"));
+        Assert.False(PlayerPrefs.HasKey("NoAdsEnabled"));
         Do("click NoAdsClose");
         Wait(1);
         Assert.False(Find("NoAdsPopup"));
 
-        Ads.OnNoAdsPurchaseFailed();
-        Assert.Equal(1, Count("Activity indicator stopped"));
-        Ads.OnNoAdsPurchaseCompleted();
+        Do("click NoAds");
+        Wait(1);
+        PurchaseButton.PaidForTest();
+        Do("click Buy");
+        Assert.Equal(2, Count("Activity indicator stopped"));
         Assert.True(Printed("AdMob banner hidden"));
+        Assert.Equal(1, PlayerPrefs.GetInt("NoAdsEnabled"));
         Assert.Equal(0f, Camera.main.rect.y);
         Assert.Equal(5 * 1080 / 1920f, Find("RightBar").transform.localPosition.x, 3);
         Assert.False(Find("NoAds"));
