@@ -17,7 +17,7 @@ public class PurchaseButton : MonoBehaviour
     {
         bool paid = nextAnswerPaid;
         nextAnswerPaid = false;
-        PlayerLoop.Print(paid ? "Store: purchase paid" : "Store: purchase not paid");
+        Debug.Log(paid ? "Store: purchase paid" : "Store: purchase not paid");
         (paid ? onPurchaseComplete : onPurchaseFailed).Invoke();
     }
 }
