@@ -52,6 +52,7 @@ public class HexagonController : MonoBehaviour
     [SerializeField] private Ease portalBirthAnimationEase = Ease.Linear;
     [SerializeField] private SpriteRenderer flashSprite;
     private bool isInSlowMotion;
+    private Tween slowMoTween;
     /// <summary>
     /// Counts every PortalPosition name, including Unset.
     /// </summary>
@@ -340,6 +341,7 @@ public class HexagonController : MonoBehaviour
             sfxAudioSource.PlayOneShot(gameOverAudioClip);
 
             portalActivatorCollider.enabled = false;
+            if (perfectCooldownCoroutine != null) StopCoroutine(perfectCooldownCoroutine);
             ResetPerfectState();
 
             lowPassFilter.enabled = true;
@@ -522,6 +524,8 @@ public class HexagonController : MonoBehaviour
 
     void RunSlowMo()
     {
+        // A slow motion still running is ended first, so its time scale is back before it is read.
+        if (slowMoTween != null) slowMoTween.Kill(true);
         float initialTimeScale = Time.timeScale;
 
         // Set before the time scale is lowered so DOTween tweens keep real-time speed; the slow-mo
@@ -546,9 +550,7 @@ public class HexagonController : MonoBehaviour
                 slowMotionCurve.Evaluate(z));
         };
 
-        // initialTimeScale is captured per call, so a second portal entered during slow motion
-        // blends from the already lowered scale.
-        DOTween.To(() => t, setter, 1, portalSlowMoDuration).OnComplete(() =>
+        slowMoTween = DOTween.To(() => t, setter, 1, portalSlowMoDuration).OnComplete(() =>
         {
             Time.fixedDeltaTime = 0.01f;
             isInSlowMotion = false;

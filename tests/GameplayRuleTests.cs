@@ -117,15 +117,18 @@ public class GameplayRuleTests : Game
         Assert.Equal(1, PlayerPrefs.GetInt("NumberOfPerfectsInOneSession"));
         Assert.Equal(17, PlayerPrefs.GetInt("Score"));
 
+        // The last game's bonus cooldown does not cut the new game's streak.
         Do("click Restart");
         Do("click Play");
         Touch(Find("Ball"), NewPortal());
-        Wait(2);
+        Wait(6);
+        for (int i = 0; i < 4; i++) { Touch(Find("Ball"), NewPortal()); Wait(2); }
+        Assert.True(Ball.IsInPerfectState);
         Touch(Find("Ball"), Find("Dead"));
-        Assert.Equal(6, PlayerPrefs.GetInt("NumberOfPortalsUsed"));
+        Assert.Equal(10, PlayerPrefs.GetInt("NumberOfPortalsUsed"));
         Assert.Equal(1, PlayerPrefs.GetInt("NumberOfBlocksDestroyed"));
         Assert.Equal(1, PlayerPrefs.GetInt("NumberOfPerfectsInOneSession"));
-        Assert.Equal(3, PlayerPrefs.GetInt("Score"));
+        Assert.Equal(15, PlayerPrefs.GetInt("Score"));
         Assert.Equal(2, PlayerPrefs.GetInt("TimesPlayed"));
         Assert.Equal(3, PlayerPrefs.GetInt("TryCount"));
         Assert.False(Ball.IsInPerfectState);

@@ -131,6 +131,18 @@ public class GameplayTests : Game
         Wait(6);
         Assert.False(Ball.IsInPerfectState);
         Assert.Equal(0f, Find("LeftBar").transform.localScale.x);
+
+        // A portal entered during slow motion: slow motion lasts to the end of the second, then
+        // normal speed comes back.
+        Touch(Find("Ball"), NewPortal());
+        Wait(0.5f);
+        Touch(Find("Ball"), NewPortal());
+        for (int frame = 0; frame < 96; frame++) PlayerLoop.Step();
+        int score = Ball.Score;
+        Tap(FirstBlock());
+        Assert.Equal(score + 2, Ball.Score);
+        Wait(3);
+        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
