@@ -31,9 +31,8 @@ public static class NotificationManager
             return;
         }
 
-        List<Component> subscribedObjects = events[eventName];
-        // Iterates by index, so a subscriber removed during delivery can cause the next one to be
-        // skipped.
+        // A copy, so a subscriber removed during delivery does not make the next one be skipped.
+        List<Component> subscribedObjects = events[eventName].ToList ();
         for (int i = 0; i < subscribedObjects.Count; i++)
             subscribedObjects[i].SendMessage (eventName, value);
     }
@@ -51,9 +50,7 @@ public static class NotificationManager
 
     public static void Unsubscribe (Component comp, string eventName)
     {
-        // Throws KeyNotFoundException when the event was never registered, rather than logging the
-        // warning.
-        if (!events[eventName].Contains (comp))
+        if (!events.ContainsKey (eventName) || !events[eventName].Contains (comp))
         {
             Debug.LogWarning (string.Format ("The {0} object has not been subscribed to {1} event.", comp, eventName));
             return;

@@ -287,5 +287,18 @@ public class MenuTests : Game
         NotificationManager.ClearEvents();
         NotificationManager.FireEvent("OnScoreChange", 1);
         Assert.True(Printed("Unable to fire OnScoreChange event"));
+
+        // A subscriber that leaves while the event is delivered does not make the next one miss it.
+        NotificationManager.Subscribe(Find("Ball").AddComponent<LeavesOnGameOver>(), "OnGameOver");
+        NotificationManager.Subscribe(progress, "OnGameOver");
+        NotificationManager.FireEvent("OnGameOver", 8);
+        Assert.Equal(2, PlayerPrefs.GetInt("TimesPlayed"));
+        NotificationManager.Unsubscribe(progress, "OnScoreChange");
+        Assert.True(Printed("has not been subscribed to OnScoreChange"));
+    }
+
+    class LeavesOnGameOver : MonoBehaviour
+    {
+        void OnGameOver() => NotificationManager.Unsubscribe(this, "OnGameOver");
     }
 }
