@@ -40,11 +40,11 @@ public class ProgressManager : MonoBehaviour
         {
             TimeSpan timeDifference = today - lastPlayedDate;
 
-            // A gap of 24 to under 48 hours extends the streak; any other gap, even under 24
-            // hours, resets it to 1.
+            // A gap of 24 to under 48 hours extends the streak, 48 hours or more resets it to 1,
+            // and under 24 hours leaves it as it is.
             if (timeDifference.TotalHours >= 24 && timeDifference.TotalHours < 48)
                 PlayerPrefs.SetInt (numberOfDaysPlayedInARowPlayerPref, PlayerPrefs.GetInt (numberOfDaysPlayedInARowPlayerPref, 1) + 1);
-            else
+            else if (timeDifference.TotalHours >= 48)
                 PlayerPrefs.SetInt (numberOfDaysPlayedInARowPlayerPref, 1);
 
             // LastDayPlayed moves only after 24 hours, so opening twice in one day leaves the

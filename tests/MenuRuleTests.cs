@@ -55,7 +55,7 @@ public class MenuRuleTests : Game
         StartAfter(47.9);
         Assert.Equal(5, PlayerPrefs.GetInt("NumberOfDaysPlayedInARow"));
         StartAfter(23.9);
-        Assert.Equal(1, PlayerPrefs.GetInt("NumberOfDaysPlayedInARow"));
+        Assert.Equal(4, PlayerPrefs.GetInt("NumberOfDaysPlayedInARow"));
         Assert.Equal(9, PlayerPrefs.GetInt("N_thDayPlayed"));
         Assert.True(DateTime.Now - DateTime.Parse(PlayerPrefs.GetString("LastDayPlayed")) > TimeSpan.FromHours(23));
         StartAfter(48);
