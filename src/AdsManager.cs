@@ -474,7 +474,7 @@ public class AdsManager : MonoBehaviour
         if (save)
             PlayerPrefs.SetInt("NoAdsEnabled", 1);
 
-        HideBannerAd();
+        HideBannerAd(true);
 
         noAdsButton.SetActive(false);
     }

@@ -29,6 +29,7 @@ public class TowerGenerator : MonoBehaviour {
     }
 
     private void UpdateDifficulty() {
+        currentDifficultyStage = difficultyStages[difficultyStages.Length - 1];
         for (int i = 0; i < difficultyStages.Length - 1; i++) {
             // Stages must be sorted by ascending starting score; a score falling between no pair
             // ends on the last stage.
