@@ -196,7 +196,7 @@ public class HexagonController : MonoBehaviour
 
         if (tutorial)
         {
-            (lastPart.GetComponent<TutorialPart>() as TutorialPart).SetHexagon(this);
+            lastPart.GetComponent<TutorialPart>().SetHexagon(this);
             // The tutorial part gets no portal.
             return;
         }
@@ -372,7 +372,7 @@ public class HexagonController : MonoBehaviour
         // Reports progress toward the bonus as a fraction; e.g. 3 portals of 5 sends 0.6. It can
         // exceed 1 while the bonus is already running, since the count only resets in
         // ResetPerfectState.
-        NotificationManager.FireEvent("OnPerfectStateUpdate", (float)straightUsedPortals / (float)numberOfPortalsToGetPerfect);
+        NotificationManager.FireEvent("OnPerfectStateUpdate", (float)straightUsedPortals / numberOfPortalsToGetPerfect);
         if (straightUsedPortals >= numberOfPortalsToGetPerfect)
         {
             SetPerfectState();
@@ -480,8 +480,6 @@ public class HexagonController : MonoBehaviour
         // overlapping during the absorb tween.
         portal.GetComponent<Collider2D>().enabled = false;
 
-        Vector3 realScale = transform.localScale;
-
         transform.DOScale(Vector3.zero, .4f).SetEase(Ease.OutCubic);
 
         Vector3 portalLightScale = portalLightTransform.localScale;
@@ -518,7 +516,7 @@ public class HexagonController : MonoBehaviour
             // zero started above; without it the ball would stay invisible after teleporting.
             ResetBall(false);
             RunSlowMo();
-            portal.GetComponent < PortalController > ().FadePortal();
+            portal.GetComponent<PortalController>().FadePortal();
         });
     }
 

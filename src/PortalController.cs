@@ -76,7 +76,6 @@ public class PortalController : MonoBehaviour
                 });
 
         Material particleMat = GetComponentInChildren<ParticleSystemRenderer> ().material;
-        Color particleTintColor = GetComponentInChildren<ParticleSystemRenderer> ().material.GetColor (particleTintColorMatProp);
         DOTween.To (() => particleMat.GetColor (particleTintColorMatProp), (t) => particleMat.SetColor (particleTintColorMatProp, t), Color.clear, 0.4f).SetEase (Ease.OutCubic);
     }
 }

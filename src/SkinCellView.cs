@@ -29,7 +29,7 @@ public class SkinCellView : MonoBehaviour
                                           });
 
         // The "new" badge shows when the stored Skin_{id}_new value is positive.
-        SetNew (PlayerPrefs.GetInt (string.Format ("Skin_{0}_new", skinId), 0) > 0 ? true : false);
+        SetNew (PlayerPrefs.GetInt (string.Format ("Skin_{0}_new", skinId), 0) > 0);
 
         this.skinId = skinId;
     }

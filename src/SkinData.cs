@@ -90,7 +90,7 @@ public class SkinData {
             case ConditionType.Greater:
                 // Fraction toward the threshold, e.g. 30 of 50 gives 0.6; a missing key (-1) gives
                 // a negative ratio that clamps to 0.
-                return Mathf.Clamp01(currentValue / (float)conditionValue);
+                return Mathf.Clamp01(currentValue / conditionValue);
             case ConditionType.Equals:
                 return currentValue == conditionValue ? 1 : 0f;
             default:

@@ -112,9 +112,9 @@ public class UIManager : MonoBehaviour
 		highScore = PlayerPrefs.HasKey("HighScore") ? PlayerPrefs.GetInt("HighScore") : 0;
 
 		// Both settings default to on when no key has been saved.
-		isVibrationOn = PlayerPrefs.GetInt("VibrationOn", 1) > 0 ? true : false;
+		isVibrationOn = PlayerPrefs.GetInt("VibrationOn", 1) > 0;
 		hexagon.isVibrationOn = isVibrationOn;
-		isAudioOn = PlayerPrefs.GetInt("AudioOn", 1) > 0 ? true : false;
+		isAudioOn = PlayerPrefs.GetInt("AudioOn", 1) > 0;
 		// Called with false to apply the loaded state to the sprites and the listener volume
 		// without flipping or re-saving it.
 		ToggleVibration(false);
@@ -220,7 +220,7 @@ public class UIManager : MonoBehaviour
 		// Captures the menu alpha of the top waves from the first one so the return fade can
 		// restore it; topWaves must not be empty.
 		topWavesAlpha = topWaves[0].color.a;
-		SetNewSkinDotActive(PlayerPrefs.GetInt("NewSkinUnlockedDotState", 0) > 0 ? true : false);
+		SetNewSkinDotActive(PlayerPrefs.GetInt("NewSkinUnlockedDotState", 0) > 0);
 	}
 
 	private void SetHighScore(int score, bool record = false)
@@ -242,7 +242,7 @@ public class UIManager : MonoBehaviour
 		}
 
 		for (int i = 0; i < highScoreTexts.Length; i++){
-			highScoreTexts[i].text = string.Format("{0}", score.ToString());
+			highScoreTexts[i].text = score.ToString();
 		}
 	}
 
