@@ -36,7 +36,7 @@ public class EffectsManager : MonoBehaviour
         }
     }
 
-    public void SpawmScorePlus(Vector3 position, int amount)
+    public void SpawnScorePlus(Vector3 position, int amount)
     {
         Text scorePlus = Instantiate(scorePlusPrefab, position, Quaternion.identity, transform);
         scorePlus.text = "+" + amount;

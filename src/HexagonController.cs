@@ -282,7 +282,7 @@ public class HexagonController : MonoBehaviour
         numberOfBlocksDestroyed++;
         // Hits score double while slow motion or the bonus state is active.
         AddScore(((isInSlowMotion || IsInPerfectState) ? 2 : 1));
-        effectsManager.SpawmScorePlus(block.transform.position, ((isInSlowMotion || IsInPerfectState) ? 2 : 1));
+        effectsManager.SpawnScorePlus(block.transform.position, ((isInSlowMotion || IsInPerfectState) ? 2 : 1));
         Destroy(block.gameObject);
     }
 
@@ -360,12 +360,12 @@ public class HexagonController : MonoBehaviour
         PortalAbsorb(portal);
         if (IsInPerfectState)
         {
-            effectsManager.SpawmScorePlus(portal.transform.position, 5);
+            effectsManager.SpawnScorePlus(portal.transform.position, 5);
             AddScore(5);
         }
         else
         {
-            effectsManager.SpawmScorePlus(portal.transform.position, 3);
+            effectsManager.SpawnScorePlus(portal.transform.position, 3);
             AddScore(3);
         }
         straightUsedPortals += 1;
