@@ -1,5 +1,5 @@
-// The gameplay jobs (J2-J8, J17), each through the scene as the example joins it, then the rules
-// that they rest on.
+// The gameplay jobs, each through the scene as the example joins it, then the rules that they
+// rest on.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,7 +10,7 @@ public class GameplayTests : Game
     static Transform Parts => Find("TowerParts").transform;
 
     [Fact]
-    public void J2_PlayFadesTheMenuAndBuildsTheTowerAsTheCameraGoesDown()
+    public void PlayFadesTheMenuAndBuildsTheTowerAsTheCameraGoesDown()
     {
         Start();
         Do("click Play");
@@ -30,7 +30,7 @@ public class GameplayTests : Game
     }
 
     [Fact]
-    public void J2_LaterTriesStartWithThreePartsAndAPortalPerPack()
+    public void LaterTriesStartWithThreePartsAndAPortalPerPack()
     {
         PlayerPrefs.SetInt("TryCount", 1);
         Start();
@@ -42,7 +42,7 @@ public class GameplayTests : Game
     }
 
     [Fact]
-    public void J3_TutorialStepsAllowOnlyTheTargetBlockAndPauseTheBall()
+    public void TutorialStepsAllowOnlyTheTargetBlockAndPauseTheBall()
     {
         Start();
         Do("click Play");
@@ -74,7 +74,7 @@ public class GameplayTests : Game
     }
 
     [Fact]
-    public void J4_TapDestroysTheBlockWithEffectsAndScores()
+    public void TapDestroysTheBlockWithEffectsAndScores()
     {
         PlayLaterTry();
         var block = FirstBlock();
@@ -92,7 +92,7 @@ public class GameplayTests : Game
     }
 
     [Fact]
-    public void J5_PortalTimerRunsByScoreBandThenThePortalIsDestroyed()
+    public void PortalTimerRunsByScoreBandThenThePortalIsDestroyed()
     {
         PlayLaterTry();
         var portal = NewPortal();
@@ -104,7 +104,7 @@ public class GameplayTests : Game
     }
 
     [Fact]
-    public void J5_PortalsAbsorbTheBallSlowTimeAndFiveInARowGivePerfect()
+    public void PortalsAbsorbTheBallSlowTimeAndFiveInARowGivePerfect()
     {
         PlayLaterTry();
         Touch(Find("Ball"), NewPortal());
@@ -146,7 +146,7 @@ public class GameplayTests : Game
     }
 
     [Fact]
-    public void J6_HardLandingShakesAtMostOnceEveryTwoSeconds()
+    public void HardLandingShakesAtMostOnceEveryTwoSeconds()
     {
         PlayLaterTry();
         Wait(1.1f);
@@ -172,7 +172,7 @@ public class GameplayTests : Game
     }
 
     [Fact]
-    public void J7_GameOverSavesTheFiguresAndShowsThePanel()
+    public void GameOverSavesTheFiguresAndShowsThePanel()
     {
         PlayLaterTry();
         Tap(FirstBlock());
@@ -198,7 +198,7 @@ public class GameplayTests : Game
     }
 
     [Fact]
-    public void J7_ReviewIsRequestedWhenTheBestFirstReaches150()
+    public void ReviewIsRequestedWhenTheBestFirstReaches150()
     {
         PlayerPrefs.SetInt("HighScore", 148);
         PlayLaterTry();
@@ -213,7 +213,7 @@ public class GameplayTests : Game
     }
 
     [Fact]
-    public void J8_RestartClearsTheTowerAndPlayWorksAgain()
+    public void RestartClearsTheTowerAndPlayWorksAgain()
     {
         PlayLaterTry();
         Tap(FirstBlock());
@@ -235,7 +235,7 @@ public class GameplayTests : Game
     }
 
     [Fact]
-    public void J17_DestroyerDestroysAllButPlayerPortalAndUndestroyable()
+    public void DestroyerDestroysAllButPlayerPortalAndUndestroyable()
     {
         PlayLaterTry();
         var destroyer = Find("Destroyer");
@@ -249,7 +249,7 @@ public class GameplayTests : Game
     }
 
     [Fact]
-    public void J19_EditorGizmosFollowTheParticlePointsAndThePlayableZone()
+    public void EditorGizmosFollowTheParticlePointsAndThePlayableZone()
     {
         PlayLaterTry();
         FirstBlock().SendMessage("OnDrawGizmosSelected");

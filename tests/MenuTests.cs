@@ -1,5 +1,4 @@
-// The menu, skin, ad and service jobs (J1, J9-J16, J18), each through the scene as the example
-// joins it.
+// The menu, skin, ad and service jobs, each through the scene as the example joins it.
 using System;
 using System.Linq;
 using GooglePlayGames;
@@ -14,7 +13,7 @@ public class MenuTests : Game
     static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 0.01f, $"{expected} != {actual}");
 
     [Fact]
-    public void J1_StartRestoresTheSavedStateShowsTheBannerAndSignsIn()
+    public void StartRestoresTheSavedStateShowsTheBannerAndSignsIn()
     {
         PlayerPrefs.SetInt("HighScore", 42);
         PlayerPrefs.SetInt("LeaderboardRecordedScore", 10);
@@ -39,7 +38,7 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void J9_SkinPanelShowsProgressAppliesUnlockedSkinsAndPopsUpLockedOnes()
+    public void SkinPanelShowsProgressAppliesUnlockedSkinsAndPopsUpLockedOnes()
     {
         PlayerPrefs.SetInt("HighScore", 5);
         PlayerPrefs.SetInt("Skin_3", 1);
@@ -78,7 +77,7 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void J9_UnlocksQueueMiniPopupsShowTheDotAndAreCounted()
+    public void UnlocksQueueMiniPopupsShowTheDotAndAreCounted()
     {
         PlayerPrefs.SetInt("SkinsUnlocked", 3);
         Start();
@@ -95,7 +94,7 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void J10_TwoWatchedVideosUnlockTheSkinAndClose()
+    public void TwoWatchedVideosUnlockTheSkinAndClose()
     {
         Start();
         Do("click Skins");
@@ -116,7 +115,7 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void J11_ADayLaterExtendsTheStreak()
+    public void ADayLaterExtendsTheStreak()
     {
         PlayerPrefs.SetString("LastDayPlayed", DateTime.Now.AddHours(-30).ToString());
         PlayerPrefs.SetInt("NumberOfDaysPlayedInARow", 2);
@@ -129,7 +128,7 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void J12_BundlesFanOutAndFoldBackAndTogglesAreSaved()
+    public void BundlesFanOutAndFoldBackAndTogglesAreSaved()
     {
         Start();
         Do("click Settings");
@@ -164,7 +163,7 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void J13_LinksFallBackToTheWebAndDialogsAnswer()
+    public void LinksFallBackToTheWebAndDialogsAnswer()
     {
         PlayerPrefs.SetInt("HighScore", 42);
         Start();
@@ -197,7 +196,7 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void J14_LeaderboardShowsTheBestReportedScore()
+    public void LeaderboardShowsTheBestReportedScore()
     {
         PlayerPrefs.SetInt("HighScore", 42);
         Start();
@@ -206,7 +205,7 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void J15_CrossPromoSlidesInAndOnlyAPaidNoAdsPurchaseRemovesAds()
+    public void CrossPromoSlidesInAndOnlyAPaidNoAdsPurchaseRemovesAds()
     {
         Start();
         float fullWidth = Find("RightBar").transform.localPosition.x;
@@ -250,7 +249,7 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void J16_TallScreenMovesTheLayout()
+    public void TallScreenMovesTheLayout()
     {
         Screen.SetResolution(1125, 2436, true);
         Start();
@@ -265,7 +264,7 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void J18_EventBusDeliversOnceInEitherFormUntilUnsubscribedOrRemoved()
+    public void EventBusDeliversOnceInEitherFormUntilUnsubscribedOrRemoved()
     {
         Start();
         var progress = Get<ProgressManager>("ProgressManager");
